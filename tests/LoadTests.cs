@@ -145,6 +145,15 @@ namespace Piccolo.Tests
             Assert.Contains("Multiplier = 3", File.ReadAllText(Path.Combine(Plugin.configPath, "Piccolo (Power Awakening)Body.cfg")));
             Assert.Equal(220f, Plugin.Body(MainPlugin.SURVIVORNAME3).baseMaxHealth);
             Assert.True(Plugin.Survivor(MainPlugin.SURVIVORNAME3).hidden);
+
+            Assert.Contains("[Powerup: Modded Tier Item]", orangeFile);
+            foreach (string token in new[] { "PICCOLO_NAME", "PICCOLO3_NAME" })
+            {
+                DBZSurvivorDef.PowerupMemory memory = DBZSurvivorCatalog.GetDBZSurvivorDef(token).memory;
+                Assert.Equal((0.0025f, 0.00025f), (memory.moddedTierItemCoefficient, memory.spentKiCoefficient));
+            }
+            DBZSurvivorDef.PowerupMemory edited = DBZSurvivorCatalog.GetDBZSurvivorDef("PICCOLO2_NAME").memory;
+            Assert.Equal((0.5f, 0.00025f), (edited.moddedTierItemCoefficient, edited.spentKiCoefficient));
         }
     }
 }
