@@ -49,7 +49,7 @@ namespace Piccolo.Tests
             return enemy.GetComponent<HealthComponent>().health;
         }
 
-        protected List<uint> Sounds()
+        protected List<uint> Posted()
         {
             return AkSoundEngine.postedEvents.Skip(soundsBefore).Select(posted => posted.Key).ToList();
         }
@@ -101,7 +101,7 @@ namespace Piccolo.Tests
             Assert.True(Use("PICCOLO_M2"));
             PlayerLoop.Run(0.3f);
             Assert.Equal(typeof(Secondary), State("NoMovement"));
-            Assert.Equal(new[] { DBZUtils.Sounds.Play_DBZ_Common_Swing, Piccolo.Sounds.Play_DBZ_Piccolo_Skill }, Sounds());
+            Assert.Equal(new[] { DBZUtils.Sounds.Play_DBZ_Common_Swing, Sounds.Play_DBZ_Piccolo_Skill }, Posted());
             Assert.Equal("NamekFinger", body.modelLocator.modelTransform.GetComponent<Animator>().playedState);
             Assert.Equal(70f, Health(enemy), 3);
             Assert.Equal(1, enemy.GetBuffCount(RoR2Content.Buffs.Weak));
