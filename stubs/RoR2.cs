@@ -16,7 +16,6 @@ namespace RoR2
         [Flags]
         public enum BodyFlags
         {
-            None = 0,
             ImmuneToExecutes = 1 << 4
         }
 
@@ -242,9 +241,6 @@ namespace RoR2
     public enum DamageColorIndex
     {
         Default,
-        Bleed,
-        Heal,
-        Item,
         Count
     }
 
@@ -351,10 +347,7 @@ namespace RoR2
         public enum AimType
         {
             Standard,
-            FirstPerson,
-            Aura,
-            Sprinting,
-            OverTheShoulder
+            Aura
         }
 
         /// <summary>An aim type held until disposed.</summary>
@@ -460,9 +453,7 @@ namespace RoR2
 
     public enum HullClassification
     {
-        Human,
-        Golem,
-        BeetleQueen
+        Human
     }
 
     public class VehicleSeat : MonoBehaviour
@@ -776,11 +767,8 @@ namespace RoR2
     {
         public class Node
         {
-            public readonly string name;
-
             public Node(string name, bool isFolder, Node parent = null)
             {
-                this.name = name;
             }
         }
     }
@@ -791,13 +779,7 @@ namespace EntityStates
     public enum InterruptPriority
     {
         Any,
-        Skill,
-        PrioritySkill,
-        Pain,
-        Stun,
-        Frozen,
-        Vehicle,
-        Death
+        Skill
     }
 
     public struct SerializableEntityStateType
