@@ -150,8 +150,8 @@ namespace RoR2
         /// <summary>Every team but the given one and Neutral.</summary>
         public static TeamMask GetEnemyTeams(TeamIndex teamIndex)
         {
-            int all = (1 << Enum.GetValues(typeof(TeamIndex)).Length - 1) - 1;
-            return new TeamMask { mask = all & ~(1 << (int)TeamIndex.Neutral) & ~(teamIndex >= 0 ? 1 << (int)teamIndex : 0) };
+            int teams = 1 << (int)TeamIndex.Player | 1 << (int)TeamIndex.Monster;
+            return new TeamMask { mask = teams & ~(teamIndex >= 0 ? 1 << (int)teamIndex : 0) };
         }
     }
 

@@ -119,11 +119,6 @@ namespace UnityEngine
 
         internal bool activeInHierarchy => activeSelf && (!transform.parent || transform.parent.gameObject.activeInHierarchy);
 
-        public void SetActive(bool value)
-        {
-            activeSelf = value;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
