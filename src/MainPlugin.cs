@@ -340,7 +340,6 @@ namespace Piccolo
             switch (survivorName)
             {
                 case SURVIVORNAME2:
-                    characterPrefab.gameObject.AddComponent<DBZAimIndicator>();
                     AddPrimary(skillLocator);
                     AddEvilExplosion(skillLocator);
                     AddUtility(skillLocator);
