@@ -30,9 +30,9 @@ namespace Piccolo
         public const string SURVIVORNAME3 = "Piccolo (Orange)";
         public const string SURVIVORNAMEKEY3 = "PICCOLO3";
         /// <summary>
-        /// These strings must equal the body names set below: "PiccoloBody" at line 57, and
-        /// survivorName + "Body" at line 169, for example "Piccolo (Power Awakening)Body". If
-        /// either side is renamed, the form stops matching its entry in this list.
+        /// These strings must equal the body names set below: "PiccoloBody" in CreateSurvivor, and
+        /// survivorName + "Body" in CreatePowerupSurvivor, for example "Piccolo (Power
+        /// Awakening)Body". If either side is renamed, the form stops matching its entry in this list.
         /// </summary>
         private static List<string> powerupBodyList = new List<string>() { "PiccoloBody", SURVIVORNAME2+"Body", SURVIVORNAME3+"Body"};
 
@@ -114,7 +114,7 @@ namespace Piccolo
             characterPrefab.currentVehicle = null;
             characterPrefab.skinIndex = 0u;
             // The colour is given as 0–255 channels divided down to Unity's 0–1 range: (163, 184,
-            // 25) / 255. survivorDef.primaryColor copies it later, so set it before line 149.
+            // 25) / 255. survivorDef.primaryColor copies it later, so set it first.
             characterPrefab.bodyColor = new Color(163f / 255, 184f / 255, 25f / 255);
             // WaitForCompletion blocks until the addressable camera params have loaded, so the
             // prefab is complete before Awake returns.
@@ -161,8 +161,7 @@ namespace Piccolo
                 bonusBasedOnRequiredKills = config.Bind<float>(new ConfigDefinition("Powerup: Bonus Based On Required Kills", "Bonus"), 0.0012f, new ConfigDescription("FinalValue = bonusBasedOnRequiredKills * powerupCount")).Value
             };
             
-            // The entry is keyed by baseNameToken, so that token must be set (line 58) before this
-            // call.
+            // The entry is keyed by baseNameToken, so that token must be set before this call.
             DBZSurvivorCatalog.AddDBZSurvivorDef(characterPrefab.baseNameToken, telosSurvivorDef);
 
             EntityStateMachine entityInitStateMachine = characterPrefab.GetComponent<EntityStateMachine>();
@@ -180,8 +179,8 @@ namespace Piccolo
             string outro = "..and so he left.";
             string outroFail = "..and so he vanished.";
 
-            // The token keys are built from SURVIVORNAMEKEY and must match the tokens assigned at
-            // lines 58 and 59.
+            // The token keys are built from SURVIVORNAMEKEY and must match the name and subtitle
+            // tokens assigned above.
             LanguageAPI.Add(SURVIVORNAMEKEY + "_NAME", SURVIVORNAME);
             LanguageAPI.Add(SURVIVORNAMEKEY + "_DESCRIPTION", desc);
             // The subtitle is registered as empty text, so the token resolves to a blank line
@@ -190,7 +189,7 @@ namespace Piccolo
             LanguageAPI.Add(SURVIVORNAMEKEY + "_OUTRO", outro);
             LanguageAPI.Add(SURVIVORNAMEKEY + "_FAIL", outroFail);
 
-            // This copies the body colour set at line 91, so the select-screen colour follows any
+            // This copies the body colour set above, so the select-screen colour follows any
             // change made there.
             survivorDef.primaryColor = characterPrefab.bodyColor;
             // The base form sorts at 17, and the powerup forms use 17.1 and 17.2 so that they sort
@@ -346,7 +345,7 @@ namespace Piccolo
                     AddLightGrenade(skillLocator);
                     
                     survivorDef.desiredSortPosition = 17.1f;
-                    // This overrides the Blue set at line 232.
+                    // This overrides the Blue set above.
                     telosSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Gold;
                     characterPrefab.portraitIcon = (Texture2D)Assets.MainAssetBundle.LoadAsset<Sprite>("portrait2").texture;
                     // This form reuses the base-form hit box sizes.
@@ -617,7 +616,7 @@ namespace Piccolo
             primarySkillDef.beginSkillCooldownOnSkillEnd = true;
             primarySkillDef.canceledFromSprinting = false;
             // The stock is not refilled when the skill is assigned. This differs from the
-            // alternate at line 508.
+            // alternate below.
             primarySkillDef.fullRestockOnAssign = false;
             primarySkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
             primarySkillDef.isCombatSkill = true;
