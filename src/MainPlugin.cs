@@ -109,7 +109,7 @@ namespace Piccolo
             characterPrefab.hullClassification = HullClassification.Human;
             // The portrait is the Texture2D behind the bundle sprite "portrait", not the sprite
             // itself.
-            characterPrefab.portraitIcon = (Texture2D)Assets.MainAssetBundle.LoadAsset<Sprite>("portrait").texture;
+            characterPrefab.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("portrait").texture;
             characterPrefab.isChampion = false;
             characterPrefab.currentVehicle = null;
             characterPrefab.skinIndex = 0u;
@@ -118,7 +118,7 @@ namespace Piccolo
             characterPrefab.bodyColor = new Color(163f / 255, 184f / 255, 25f / 255);
             // WaitForCompletion blocks until the addressable camera params have loaded, so the
             // prefab is complete before Awake returns.
-            characterPrefab.GetComponent<CameraTargetParams>().cameraParams = Addressables.LoadAssetAsync<CharacterCameraParams>("RoR2/Base/Common/ccpStandardMelee.asset").WaitForCompletion(); ;
+            characterPrefab.GetComponent<CameraTargetParams>().cameraParams = Addressables.LoadAssetAsync<CharacterCameraParams>("RoR2/Base/Common/ccpStandardMelee.asset").WaitForCompletion();
 
             ConfigFile config = Utils.CreateConfig(characterPrefab);
 
@@ -196,9 +196,7 @@ namespace Piccolo
             // directly after it.
             survivorDef.desiredSortPosition = 17;
 
-            // The local is unused, but the call still adds the aim indicator component to the
-            // body.
-            DBZAimIndicator aimIndicatorComponent = characterPrefab.gameObject.AddComponent<DBZAimIndicator>();
+            characterPrefab.gameObject.AddComponent<DBZAimIndicator>();
             // SkillSetup must run before anything that reads the skill slots on this body.
             SkillSetup(characterPrefab.gameObject);
             AddHitBoxes(model.transform);
@@ -218,8 +216,6 @@ namespace Piccolo
             GameObject model = Assets.MainAssetBundle.LoadAsset<GameObject>(modelName);
 
             SurvivorDef survivorDef;
-            // The local is unused here.
-            ChildLocator childLocator = model.GetComponent<ChildLocator>();
             CharacterBody characterPrefab = DBZSurvivors.SetupNewDBZSurvivor(model, survivorName, out survivorDef);
             ConfigFile config = Utils.CreateConfig(characterPrefab);
             // Every scaled stat below reads this value. At 1.5: base max health is 165, level
@@ -290,7 +286,7 @@ namespace Piccolo
             // These forms reuse the game's stock Commando death state.
             deathBehaviour.deathState = new EntityStates.SerializableEntityStateType(typeof(EntityStates.Commando.DeathState));
 
-            DBZAimIndicator aimIndicatorComponent = characterPrefab.gameObject.AddComponent<DBZAimIndicator>();
+            characterPrefab.gameObject.AddComponent<DBZAimIndicator>();
 
 
             // The voice lines are the same as the base form's. Only vfxColor is changed per form
@@ -347,7 +343,7 @@ namespace Piccolo
                     survivorDef.desiredSortPosition = 17.1f;
                     // This overrides the Blue set above.
                     telosSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Gold;
-                    characterPrefab.portraitIcon = (Texture2D)Assets.MainAssetBundle.LoadAsset<Sprite>("portrait2").texture;
+                    characterPrefab.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("portrait2").texture;
                     // This form reuses the base-form hit box sizes.
                     AddHitBoxes(model.transform);
                     break;
@@ -355,8 +351,7 @@ namespace Piccolo
                     
                     // This form cannot power up any further. It clears both the ki flag and its
                     // powerupBodyList.
-                    KiBehaviour ki = characterPrefab.GetComponent<KiBehaviour>();
-                    ki.hasPowerup = false;
+                    kiBehavior.hasPowerup = false;
 
                     telosSurvivorDef.powerupBodyList = null;
 
@@ -376,7 +371,7 @@ namespace Piccolo
                     modelLocator.modelBaseTransform.GetChild(0).localPosition = new Vector3(0, 1.5f, 0);
                     // An x scale of -1 mirrors the model on its left–right axis.
                     modelLocator.modelBaseTransform.localScale = new Vector3(-1, 1, 1);
-                    characterPrefab.portraitIcon = (Texture2D)Assets.MainAssetBundle.LoadAsset<Sprite>("portrait3").texture;
+                    characterPrefab.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("portrait3").texture;
                     // This form uses its own larger set of hit boxes, including "GigaPunch".
                     AddSwoleHitBoxes(model.transform);
                     break;
