@@ -489,41 +489,41 @@ namespace Piccolo
         /// </summary>
         private static void AddFullPowerEnergyWave(SkillLocator skillLocator)
         {
-            SkillDef special1DefSwitchSkill = null, special1DefSwitchSkillAlt = null;
+            SkillDef specialDefSwitchSkill = null, specialDefSwitchSkillAlt = null;
 
             LanguageAPI.Add("PICCOLO_APOC", "Apocalyptic Burst");
             LanguageAPI.Add("PICCOLO_APOC_DESCRIPTION", "Peform two forward kicks for <style=cIsDamage>360%</style> damage each, followed by a twist kick dealing <style=cIsDamage>480%</style> damage then finish with a quick-charged ki orb attack for <style=cIsDamage>1200%</style> damage.");
 
-            DBZSkillDef utilSkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            DBZSkillDef specialSkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
             // Skills run on different state machines ("NoMovement", "Slide", "Weapon"), so skills
             // on different machines can be active at the same time.
-            utilSkillDef.activationStateMachineName = "NoMovement";
-            utilSkillDef.activationState = new SerializableEntityStateType(typeof(ApocalypticBurst));
-            utilSkillDef.baseMaxStock = 1;
-            utilSkillDef.baseRechargeInterval = 12;
+            specialSkillDef.activationStateMachineName = "NoMovement";
+            specialSkillDef.activationState = new SerializableEntityStateType(typeof(ApocalypticBurst));
+            specialSkillDef.baseMaxStock = 1;
+            specialSkillDef.baseRechargeInterval = 12;
             // The 12 s cooldown starts only after the skill's state ends, not when the skill is
             // pressed.
-            utilSkillDef.beginSkillCooldownOnSkillEnd = true;
-            utilSkillDef.canceledFromSprinting = false;
-            utilSkillDef.fullRestockOnAssign = true;
-            utilSkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
-            utilSkillDef.isCombatSkill = true;
-            utilSkillDef.mustKeyPress = false;
-            utilSkillDef.cancelSprintingOnActivation = true;
-            utilSkillDef.rechargeStock = 1;
-            utilSkillDef.requiredStock = 1;
-            utilSkillDef.stockToConsume = 1;
-            utilSkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("apocalypticBurst");
-            utilSkillDef.skillDescriptionToken = "PICCOLO_APOC_DESCRIPTION";
-            utilSkillDef.skillName = "PICCOLO_APOC";
-            utilSkillDef.skillNameToken = "PICCOLO_APOC";
+            specialSkillDef.beginSkillCooldownOnSkillEnd = true;
+            specialSkillDef.canceledFromSprinting = false;
+            specialSkillDef.fullRestockOnAssign = true;
+            specialSkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
+            specialSkillDef.isCombatSkill = true;
+            specialSkillDef.mustKeyPress = false;
+            specialSkillDef.cancelSprintingOnActivation = true;
+            specialSkillDef.rechargeStock = 1;
+            specialSkillDef.requiredStock = 1;
+            specialSkillDef.stockToConsume = 1;
+            specialSkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("apocalypticBurst");
+            specialSkillDef.skillDescriptionToken = "PICCOLO_APOC_DESCRIPTION";
+            specialSkillDef.skillName = "PICCOLO_APOC";
+            specialSkillDef.skillNameToken = "PICCOLO_APOC";
             // Each use spends 0.55 ki.
-            utilSkillDef.kiCost = 0.55f;
+            specialSkillDef.kiCost = 0.55f;
             // Copies the keyword token list from newKeywordTokens.
-            utilSkillDef.keywordTokens = utilSkillDef.newKeywordTokens;
-            special1DefSwitchSkill = utilSkillDef;
+            specialSkillDef.keywordTokens = specialSkillDef.newKeywordTokens;
+            specialDefSwitchSkill = specialSkillDef;
 
-            ContentAddition.AddSkillDef(utilSkillDef);
+            ContentAddition.AddSkillDef(specialSkillDef);
 
             // This replaces whatever GenericSkill the locator's special slot held before.
             skillLocator.special = skillLocator.gameObject.AddComponent<GenericSkill>();
@@ -537,39 +537,39 @@ namespace Piccolo
             SkillFamily newSkillFamily = skillLocator.special.skillFamily;
             newSkillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = utilSkillDef,
+                skillDef = specialSkillDef,
                 viewableNode = new ViewablesCatalog.Node("PICCOLO_APOC", false, null)
             };
             // Both the skill def and the family are added to content, so they are registered when
             // the body is used.
             ContentAddition.AddSkillFamily(newSkillFamily);
 
-            utilSkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
-            utilSkillDef.activationStateMachineName = "NoMovement";
-            utilSkillDef.activationState = new SerializableEntityStateType(typeof(FullPowerEnergyWave));
-            utilSkillDef.baseMaxStock = 1;
-            utilSkillDef.baseRechargeInterval = 12;
-            utilSkillDef.beginSkillCooldownOnSkillEnd = true;
-            utilSkillDef.canceledFromSprinting = false;
-            utilSkillDef.fullRestockOnAssign = true;
-            utilSkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
-            utilSkillDef.isCombatSkill = true;
-            utilSkillDef.mustKeyPress = false;
-            utilSkillDef.cancelSprintingOnActivation = true;
-            utilSkillDef.rechargeStock = 1;
-            utilSkillDef.requiredStock = 1;
-            utilSkillDef.stockToConsume = 1;
-            utilSkillDef.icon = DBZUtils.Prefabs.kamehamehaIconOrange;
-            utilSkillDef.skillDescriptionToken = "DBZ_FULLPOWERENERGYWAVE_SKILL_DESCRIPTION";
-            utilSkillDef.skillName = "DBZ_FULLPOWERENERGYWAVE_SKILL_NAME";
-            utilSkillDef.skillNameToken = "DBZ_FULLPOWERENERGYWAVE_SKILL_NAME";
-            utilSkillDef.kiCost = 0.55f;
+            specialSkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            specialSkillDef.activationStateMachineName = "NoMovement";
+            specialSkillDef.activationState = new SerializableEntityStateType(typeof(FullPowerEnergyWave));
+            specialSkillDef.baseMaxStock = 1;
+            specialSkillDef.baseRechargeInterval = 12;
+            specialSkillDef.beginSkillCooldownOnSkillEnd = true;
+            specialSkillDef.canceledFromSprinting = false;
+            specialSkillDef.fullRestockOnAssign = true;
+            specialSkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
+            specialSkillDef.isCombatSkill = true;
+            specialSkillDef.mustKeyPress = false;
+            specialSkillDef.cancelSprintingOnActivation = true;
+            specialSkillDef.rechargeStock = 1;
+            specialSkillDef.requiredStock = 1;
+            specialSkillDef.stockToConsume = 1;
+            specialSkillDef.icon = DBZUtils.Prefabs.kamehamehaIconOrange;
+            specialSkillDef.skillDescriptionToken = "DBZ_FULLPOWERENERGYWAVE_SKILL_DESCRIPTION";
+            specialSkillDef.skillName = "DBZ_FULLPOWERENERGYWAVE_SKILL_NAME";
+            specialSkillDef.skillNameToken = "DBZ_FULLPOWERENERGYWAVE_SKILL_NAME";
+            specialSkillDef.kiCost = 0.55f;
             // Only this alternate is flagged as a switch skill. Apocalyptic Burst above is not.
-            utilSkillDef.isSwitch = true;
-            utilSkillDef.keywordTokens = utilSkillDef.newKeywordTokens;
-            special1DefSwitchSkillAlt = utilSkillDef;
+            specialSkillDef.isSwitch = true;
+            specialSkillDef.keywordTokens = specialSkillDef.newKeywordTokens;
+            specialDefSwitchSkillAlt = specialSkillDef;
 
-            ContentAddition.AddSkillDef(utilSkillDef);
+            ContentAddition.AddSkillDef(specialSkillDef);
 
             // The extra slot is never assigned to a SkillLocator field. It only holds the
             // alternate skill that SkillSwitchBehaviour swaps in.
@@ -580,7 +580,7 @@ namespace Piccolo
             newSkillFamily = newSkillSlot.skillFamily;
             newSkillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = utilSkillDef,
+                skillDef = specialSkillDef,
                 viewableNode = new ViewablesCatalog.Node("DBZ_FULLPOWERENERGYWAVE_SKILL_NAME", false, null)
             };
             ContentAddition.AddSkillFamily(newSkillFamily);
@@ -588,7 +588,7 @@ namespace Piccolo
             // GetComponent returns the behaviour added by AddGigaPunch. If this method ran first,
             // the result would be null and the next line would throw.
             SkillSwitchBehaviour skillSwitchBehaviour = skillLocator.gameObject.GetComponent<SkillSwitchBehaviour>();
-            skillSwitchBehaviour.specialSkillDefList = new List<SkillDef>() { special1DefSwitchSkill, special1DefSwitchSkillAlt };
+            skillSwitchBehaviour.specialSkillDefList = new List<SkillDef>() { specialDefSwitchSkill, specialDefSwitchSkillAlt };
         }
 
         /// <summary>
@@ -598,39 +598,39 @@ namespace Piccolo
         /// </summary>
         private static void AddGigaPunch(SkillLocator skillLocator)
         {
-            SkillDef primaryDefSwitchSkill = null, secondaryDefSwitchSkill = null;
+            SkillDef secondaryDefSwitchSkill = null, secondaryDefSwitchSkillAlt = null;
 
             LanguageAPI.Add("PICCOLO_M2SWOLE", "Fierce Fist");
             LanguageAPI.Add("PICCOLO_M2SWOLE_DESCRIPTION", "Charge your fist to deal a powerful punch for <style=cIsDamage>350-1600%</style> damage.");
 
-            DBZSkillDef primarySkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
-            primarySkillDef.activationStateMachineName = "Slide";
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(ChargeMeleeAttack));
-            primarySkillDef.baseMaxStock = 1;
-            primarySkillDef.baseRechargeInterval = 6;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
+            DBZSkillDef secondarySkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            secondarySkillDef.activationStateMachineName = "Slide";
+            secondarySkillDef.activationState = new SerializableEntityStateType(typeof(ChargeMeleeAttack));
+            secondarySkillDef.baseMaxStock = 1;
+            secondarySkillDef.baseRechargeInterval = 6;
+            secondarySkillDef.beginSkillCooldownOnSkillEnd = true;
+            secondarySkillDef.canceledFromSprinting = false;
             // The stock is not refilled when the skill is assigned. This differs from the
             // alternate below.
-            primarySkillDef.fullRestockOnAssign = false;
-            primarySkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = true;
-            primarySkillDef.mustKeyPress = false;
-            primarySkillDef.cancelSprintingOnActivation = true;
-            primarySkillDef.rechargeStock = 1;
-            primarySkillDef.requiredStock = 1;
-            primarySkillDef.stockToConsume = 1;
-            primarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("fierceFist");
-            primarySkillDef.skillDescriptionToken = "PICCOLO_M2SWOLE_DESCRIPTION";
-            primarySkillDef.skillName = "PICCOLO_M2SWOLE";
-            primarySkillDef.skillNameToken = "PICCOLO_M2SWOLE";
-            primarySkillDef.kiCost = 0.2f;
-            primarySkillDef.keywordTokens = primarySkillDef.newKeywordTokens;
+            secondarySkillDef.fullRestockOnAssign = false;
+            secondarySkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
+            secondarySkillDef.isCombatSkill = true;
+            secondarySkillDef.mustKeyPress = false;
+            secondarySkillDef.cancelSprintingOnActivation = true;
+            secondarySkillDef.rechargeStock = 1;
+            secondarySkillDef.requiredStock = 1;
+            secondarySkillDef.stockToConsume = 1;
+            secondarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("fierceFist");
+            secondarySkillDef.skillDescriptionToken = "PICCOLO_M2SWOLE_DESCRIPTION";
+            secondarySkillDef.skillName = "PICCOLO_M2SWOLE";
+            secondarySkillDef.skillNameToken = "PICCOLO_M2SWOLE";
+            secondarySkillDef.kiCost = 0.2f;
+            secondarySkillDef.keywordTokens = secondarySkillDef.newKeywordTokens;
             // Marked as aim based, like Evil Explosion and Hellzone Grenade.
-            primarySkillDef.isAimBased = true;
-            primaryDefSwitchSkill = primarySkillDef;
+            secondarySkillDef.isAimBased = true;
+            secondaryDefSwitchSkill = secondarySkillDef;
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(secondarySkillDef);
 
             skillLocator.secondary = skillLocator.gameObject.AddComponent<GenericSkill>();
             SkillFamily skillFamily = ScriptableObject.CreateInstance<SkillFamily>();
@@ -639,36 +639,36 @@ namespace Piccolo
             SkillFamily newSkillFamily = skillLocator.secondary.skillFamily;
             newSkillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
+                skillDef = secondarySkillDef,
                 viewableNode = new ViewablesCatalog.Node("PICCOLO_M2SWOLE", false, null)
             };
             ContentAddition.AddSkillFamily(newSkillFamily);
 
-            primarySkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
-            primarySkillDef.activationStateMachineName = "NoMovement";
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(AnimEventBeam));
-            primarySkillDef.baseMaxStock = 1;
-            primarySkillDef.baseRechargeInterval = 6;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
-            primarySkillDef.fullRestockOnAssign = true;
-            primarySkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = true;
-            primarySkillDef.mustKeyPress = false;
-            primarySkillDef.cancelSprintingOnActivation = true;
-            primarySkillDef.rechargeStock = 1;
-            primarySkillDef.requiredStock = 1;
-            primarySkillDef.stockToConsume = 1;
-            primarySkillDef.icon = DBZUtils.Prefabs.superExplosiveWaveIcon;
-            primarySkillDef.skillDescriptionToken = "DBZ_SUPEREXPLOSIVEWAVE_DESCRIPTION";
-            primarySkillDef.skillName = "DBZ_SUPEREXPLOSIVEWAVE_NAME";
-            primarySkillDef.skillNameToken = "DBZ_SUPEREXPLOSIVEWAVE_NAME";
-            primarySkillDef.kiCost = 0.2f;
-            primarySkillDef.isSwitch = true;
-            primarySkillDef.keywordTokens = primarySkillDef.newKeywordTokens;
-            secondaryDefSwitchSkill = primarySkillDef;
+            secondarySkillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            secondarySkillDef.activationStateMachineName = "NoMovement";
+            secondarySkillDef.activationState = new SerializableEntityStateType(typeof(AnimEventBeam));
+            secondarySkillDef.baseMaxStock = 1;
+            secondarySkillDef.baseRechargeInterval = 6;
+            secondarySkillDef.beginSkillCooldownOnSkillEnd = true;
+            secondarySkillDef.canceledFromSprinting = false;
+            secondarySkillDef.fullRestockOnAssign = true;
+            secondarySkillDef.interruptPriority = EntityStates.InterruptPriority.Any;
+            secondarySkillDef.isCombatSkill = true;
+            secondarySkillDef.mustKeyPress = false;
+            secondarySkillDef.cancelSprintingOnActivation = true;
+            secondarySkillDef.rechargeStock = 1;
+            secondarySkillDef.requiredStock = 1;
+            secondarySkillDef.stockToConsume = 1;
+            secondarySkillDef.icon = DBZUtils.Prefabs.superExplosiveWaveIcon;
+            secondarySkillDef.skillDescriptionToken = "DBZ_SUPEREXPLOSIVEWAVE_DESCRIPTION";
+            secondarySkillDef.skillName = "DBZ_SUPEREXPLOSIVEWAVE_NAME";
+            secondarySkillDef.skillNameToken = "DBZ_SUPEREXPLOSIVEWAVE_NAME";
+            secondarySkillDef.kiCost = 0.2f;
+            secondarySkillDef.isSwitch = true;
+            secondarySkillDef.keywordTokens = secondarySkillDef.newKeywordTokens;
+            secondaryDefSwitchSkillAlt = secondarySkillDef;
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(secondarySkillDef);
 
             GenericSkill newSkillSlot = skillLocator.gameObject.AddComponent<GenericSkill>();
             skillFamily = ScriptableObject.CreateInstance<SkillFamily>();
@@ -677,7 +677,7 @@ namespace Piccolo
             newSkillFamily = newSkillSlot.skillFamily;
             newSkillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
+                skillDef = secondarySkillDef,
                 viewableNode = new ViewablesCatalog.Node("DBZ_SUPEREXPLOSIVEWAVE_NAME", false, null)
             };
             ContentAddition.AddSkillFamily(newSkillFamily);
@@ -685,7 +685,7 @@ namespace Piccolo
             // A new SkillSwitchBehaviour is added here, and only its secondary list is filled.
             // AddFullPowerEnergyWave fills the special list afterwards.
             SkillSwitchBehaviour skillSwitchBehaviour = skillLocator.gameObject.AddComponent<SkillSwitchBehaviour>();
-            skillSwitchBehaviour.secondarySkillDefList = new List<SkillDef>() { primaryDefSwitchSkill, secondaryDefSwitchSkill };
+            skillSwitchBehaviour.secondarySkillDefList = new List<SkillDef>() { secondaryDefSwitchSkill, secondaryDefSwitchSkillAlt };
         }
 
         /// <summary>
